@@ -69,7 +69,7 @@ class Function
                     {
                         // 업데이트 중
                         MessageBox.Show("프로그램이 업데이트 중입니다.");
-                        Application.Exit();
+                        Environment.Exit(0);
                         return true;
                     }
                     if (line == now_version)
@@ -118,7 +118,7 @@ class Function
         catch  // 실행되지 않았으면 에러 메시지 전송 후 종료
         {
             MessageBox.Show("프로그램을 찾을 수 없습니다.");
-            Application.Exit();
+            Environment.Exit(0);
         }
     }
     public void Initialize_Panel_Color(Panel Title, Panel Side)  // 각각 맨위 패널과 왼쪽 패널의 색상을 초기화시켜주는 창
@@ -138,7 +138,7 @@ class Function
     {
         try
         {
-            Get_Data("./Config/Wallet.2131", "Get", "/lol-store/v1/wallet");
+            Get_Data("./Config/Wallet.2131", "Get", "/lol-store/v1/wallet").Wait();
             string[] Text = File.ReadAllLines("./Config/Wallet.2131");
             for (int i = 0; i < Text.Length; i++)
             {
@@ -161,18 +161,18 @@ class Function
     {
         while (true)
         {
-            Get_Data("./Config/Select.2131", "Get", "/lol-champ-select/v1/session");
+            Get_Data("./Config/Select.2131", "Get", "/lol-champ-select/v1/session").Wait();
         }
     }
     public async Task Get_Data(string fileName, string Method, string Command, string Data = null)
     {
-        var json = await clientManager.UsingApiEventJObject(Method, Command, Data);
+        var json = await clientManager.UsingApiEventJObject(Method, Command, Data).ConfigureAwait(false);
         File_Create(fileName, json.ToString());
         System.Console.WriteLine(json);
     }
     public void Summoner_InfoRead()  // 소환사 정보 읽기
     {
-        Get_Data("./Config/Summoner.2131", "Get", "/lol-summoner/v1/current-summoner");
+        Get_Data("./Config/Summoner.2131", "Get", "/lol-summoner/v1/current-summoner").Wait();
         string[] Text = File.ReadAllLines("./Config/Summoner.2131");
         for (int i = 0; i < Text.Length; i++)
         {
