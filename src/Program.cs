@@ -28,7 +28,7 @@ class MainForm : Form  // 메인 창: 맨위 패널, 왼쪽 패널, 각 창이 �
         Controls.Add(Body);
         Controls.Add(Side);
         Controls.Add(Title);
-        Side_Button("룬 가져오기", () => new RuneGetForm(function));
+        Side_Button("룬 가져오기", () => new RuneGetForm(function));  // docked at the top: the last one added stands first
         Side_Button("룬 재설정", () => new RuneResetForm(function));
         Side_Button("홈", () => new HomeForm(function));
         Load += MainForm_Load;
