@@ -20,7 +20,7 @@ def page(id, posted):  # the layout of a rune page: id line 3, name 9, styles 11
 
 class Handler(BaseHTTPRequestHandler):
     def answer(self, status, obj):
-        body = json.dumps(obj, ensure_ascii=False).encode("utf-8")
+        body = b"" if obj is None else json.dumps(obj, ensure_ascii=False).encode("utf-8")
         self.send_response(status)
         self.send_header("Content-Type", "application/json")
         self.send_header("Content-Length", str(len(body)))
@@ -61,12 +61,7 @@ class Handler(BaseHTTPRequestHandler):
         return 404, {"message": "not in the stand-in"}
 
     def do_request(self):
-        status, obj = self.route()
-        if status == 204:
-            self.send_response(204)
-            self.end_headers()
-        else:
-            self.answer(status, obj)
+        self.answer(*self.route())
 
     do_GET = do_POST = do_DELETE = do_request
 
