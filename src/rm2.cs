@@ -37,8 +37,9 @@ class Function
             Summoner_InfoRead();  // 소환사 정보 읽기
             Level();  // 레벨 가져오기
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            MessageBox.Show(ex.GetBaseException().Message);
             Application.Restart();
         }
     }
@@ -152,8 +153,9 @@ class Function
                 }
             }
         }
-        catch  // 실패 시 프로그램 다시시작
+        catch (Exception ex)  // 실패 시 프로그램 다시시작
         {
+            MessageBox.Show(ex.GetBaseException().Message);
             Application.Restart();
         }
     }
@@ -162,6 +164,7 @@ class Function
         while (true)
         {
             Get_Data("./Config/Select.2131", "Get", "/lol-champ-select/v1/session").Wait();
+            Thread.Sleep(500);
         }
     }
     public async Task Get_Data(string fileName, string Method, string Command, string Data = null)

@@ -81,8 +81,12 @@ public class FunctionTests
             Thread.Sleep(100);
             try { saved = JObject.Parse(File.ReadAllText("./Config/Select.2131")); } catch (Exception) { }
         }
+        File.WriteAllText("./Config/Select.2131", "");
+        Thread.Sleep(100);
+        string next = File.ReadAllText("./Config/Select.2131");  // the next fetch waits its turn: the client is not flooded
         thread.Abort();
         Assert.True(JToken.DeepEquals(client["session"], saved));
+        Assert.Equal("", next);
     }
 
     [Fact]
