@@ -102,7 +102,7 @@ class RuneGetForm : Form  // 룬 가져오기 창
     public RuneGetForm(Function function)
     {
         Button get = new Button { Text = "Get last rune", Location = new Point(20, 20), Width = 160 };
-        get.Click += async (sender, e) => await function.ffxf();
+        get.Click += async (sender, e) => await function.Get_Last_Rune();
         Controls.Add(get);
     }
 }

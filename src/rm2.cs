@@ -410,7 +410,7 @@ class Function
     public string c1 = "";
     public string c2 = "";
     public string c3 = "";
-    public async Task ffxf()
+    public async Task Get_Last_Rune()
     {
         var json = await clientManager.UsingApiEventJObject("Get", "/lol-perks/v1/currentpage");
         File_Create("./Config/MyRune.2131", json.ToString());
