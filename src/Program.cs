@@ -48,7 +48,7 @@ class MainForm : Form  // 메인 창: 맨위 패널, 왼쪽 패널, 각 창이 �
     }
     private void MainForm_Load(object sender, EventArgs e)
     {
-        if (!function.Ins())
+        if (!function.Is_Latest_Version())
         {
             function.Updates();
             return;

@@ -56,7 +56,7 @@ class Function
             return;
         }
     }
-    public bool Ins()
+    public bool Is_Latest_Version()
     {
         string now_version = "1.1.4";  // 여기에 쓰여진 버전과 Version.2131의 맨 윗줄과 동일하지 않은 경우 최신버전으로 업데이트됨.
         using (WebResponse response = WebRequest.CreateHttp("http://resources.example/Version.2131").GetResponse())

@@ -36,9 +36,9 @@ public class FunctionTests
     }
 
     [Fact]
-    public void Ins_UpToDate_ReturnsTrue()
+    public void Is_Latest_Version_UpToDate_ReturnsTrue()
     {
-        Assert.True(function.Ins());
+        Assert.True(function.Is_Latest_Version());
     }
 
     [Fact]
