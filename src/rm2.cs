@@ -23,7 +23,7 @@ class ClientData
 class Function
 {
     private RiotClientManager clientManager = new RiotClientManager();
-    public string dd;
+    public string rune_url;
 
     // 기타
     public void Initialize()  // 기본 함수
@@ -374,7 +374,7 @@ class Function
                     {
                         return true;
                     }
-                    dd = "http://resources.example/Runes/" + firLan + "/" + Champ + ".ini";
+                    rune_url = "http://resources.example/Runes/" + firLan + "/" + Champ + ".ini";
                     return false;
                 }
             }
@@ -385,7 +385,7 @@ class Function
         if (!(VersionChecking(name)))
         {
             WebClient wc1 = new WebClient();
-            wc1.DownloadFile(dd, "./Data/" + name + ".ini");
+            wc1.DownloadFile(rune_url, "./Data/" + name + ".ini");
             Add_Runes(listBox1);
             string search = name;
             int SBIndex = listBox1.FindString(search);
