@@ -14,7 +14,7 @@ class RiotClientManager  // 락파일의 포트와 토큰으로 롤 클라이언
         HttpClientHandler handler = new HttpClientHandler();
         handler.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => true;  // 클라이언트 인증서는 자체 서명
         client = new HttpClient(handler) { BaseAddress = new Uri(ClientData.ApiUrl) };
-        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("riot:" + ClientData.ToKen)));
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("riot:" + ClientData.Token)));
     }
     public async Task<HttpResponseMessage> UsingApiEventHttpMessage(string method, string url, object data = null)
     {

@@ -15,7 +15,7 @@ class ClientData
     public static Process clientProcess;
     public static Process gameClientProcess;
     public static string LeaguePath { get; set; }  // 롤 경로
-    public static string ToKen { get; set; }  // 락 토큰
+    public static string Token { get; set; }  // 락 토큰
     public static ushort Port { get; set; }  // 락 포트
     public static string ApiUrl { get; set; }  // 프로세스로 가져온거 합치는거
 }
@@ -98,7 +98,7 @@ class Function
     {
         try  // 롤 클라가 키진 상태를 감지
         {
-            ClientData.clientProcess = Process.GetProcessesByName("LeagueClientUx")[0];
+            ClientData.clientProcess = Process.GetProcessesByName(ClientData.CLIENT_NAME)[0];
             ClientData.LeaguePath = Path.GetDirectoryName(ClientData.clientProcess.MainModule.FileName);
 
             using (FileStream fs = new FileStream(Path.Combine(ClientData.LeaguePath, "lockfile"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -106,7 +106,7 @@ class Function
                 using (var sr = new StreamReader(fs))
                 {
                     string[] split = sr.ReadToEnd().Split(':');
-                    ClientData.ToKen = split[3];
+                    ClientData.Token = split[3];
                     ClientData.Port = ushort.Parse(split[2]);
                     ClientData.ApiUrl = "https://127.0.0.1:" + ClientData.Port + "/";
 
