@@ -197,21 +197,21 @@ class Function
             if (i == 6)
             {
                 string num = Text[i].Split(':')[1].Replace("\"", "").Replace(",", "").Replace(" ", "");
-                WebClient wc1 = new WebClient();
-                Uri u1 = new Uri("http://ddragon.leagueoflegends.com/cdn/10.24.1/img/profileicon/" + num + ".png");
-                wc1.DownloadFile(u1, "./Config/MyProfileIcon.jpg");
-                vari.SUMMONER_PROFILE_ICON_ADDRESS = u1.ToString();
+                WebClient webClient = new WebClient();
+                Uri iconUri = new Uri("http://ddragon.leagueoflegends.com/cdn/10.24.1/img/profileicon/" + num + ".png");
+                webClient.DownloadFile(iconUri, "./Config/MyProfileIcon.jpg");
+                vari.SUMMONER_PROFILE_ICON_ADDRESS = iconUri.ToString();
                 pictureBox.Load(@"./Config/MyProfileIcon.jpg");
             }
         }
     }
     public async Task Send_Accept()  // 매치 자동 수락
     {
-        string acc = (await clientManager.UsingApiEventJObject("Get", "/lol-matchmaking/v1/ready-check")).ToString();
-        if (acc.Contains("InProgress"))
+        string readyCheck = (await clientManager.UsingApiEventJObject("Get", "/lol-matchmaking/v1/ready-check")).ToString();
+        if (readyCheck.Contains("InProgress"))
         {
-            string sd = (await clientManager.UsingApiEventJObject("Post", "/lol-matchmaking/v1/ready-check/accept")).ToString();
-            System.Console.WriteLine(sd);
+            string accepted = (await clientManager.UsingApiEventJObject("Post", "/lol-matchmaking/v1/ready-check/accept")).ToString();
+            System.Console.WriteLine(accepted);
         }
     }
     public void AcceptMatch()  // 매치 매칭 수락을 500밀리초 (0.5초)마다 함
@@ -276,8 +276,8 @@ class Function
                 var jsonText = RunePage(listBox1);
 
                 // 저장된 룬을 가져옴
-                var get = await clientManager.UsingApiEventJObject("Get", "/lol-perks/v1/currentpage");
-                File_Create("./Config/MyRune.2131", get.ToString());
+                var currentPage = await clientManager.UsingApiEventJObject("Get", "/lol-perks/v1/currentpage");
+                File_Create("./Config/MyRune.2131", currentPage.ToString());
                 string Rune_Data_Address = "./Config/MyRune.2131";
                 string[] text = File.ReadAllLines(Rune_Data_Address);
                 if (text.Length != 0)
@@ -302,12 +302,12 @@ class Function
     private JObject RunePage(ListBox listBox1)
     {
         StreamReader sr = new StreamReader(string.Format("./Data/{0}.ini", listBox1.SelectedItem));
-        string e = sr.ReadLine();
+        string line = sr.ReadLine();
         sr.Close();
         string Name = listBox1.SelectedItem.ToString();
-        string RuneA = e.Split(',')[0];
-        string RuneB = e.Split(',')[1];
-        string RuneC = e.Split(',')[2];
+        string RuneA = line.Split(',')[0];
+        string RuneB = line.Split(',')[1];
+        string RuneC = line.Split(',')[2];
 
         int primaryStyleId = Convert.ToInt32(RuneA.Split(':')[0]);
         int slot1 = Convert.ToInt32(RuneA.Split(':')[1]);
@@ -342,30 +342,30 @@ class Function
     }
     public bool VersionChecking(string Champ)
     {
-        string firLan = "";
+        string lane = "";
         if (Champ.Contains("정글"))
         {
-            firLan = "Jungle";
+            lane = "Jungle";
         }
         else if (Champ.Contains("탑"))
         {
-            firLan = "Top";
+            lane = "Top";
         }
         else if (Champ.Contains("미드"))
         {
-            firLan = "Mid";
+            lane = "Mid";
         }
         else if (Champ.Contains("원딜"))
         {
-            firLan = "Bottom";
+            lane = "Bottom";
         }
         else if (Champ.Contains("서포터"))
         {
-            firLan = "Support";
+            lane = "Support";
         }
-        using (WebResponse de = WebRequest.CreateHttp("http://resources.example/Runes/" + firLan + "/" + Champ + ".ini").GetResponse())
+        using (WebResponse response = WebRequest.CreateHttp("http://resources.example/Runes/" + lane + "/" + Champ + ".ini").GetResponse())
         {
-            using (Stream stream = de.GetResponseStream())
+            using (Stream stream = response.GetResponseStream())
             {
                 using (StreamReader sr = new StreamReader(stream))
                 {
@@ -374,7 +374,7 @@ class Function
                     {
                         return true;
                     }
-                    rune_url = "http://resources.example/Runes/" + firLan + "/" + Champ + ".ini";
+                    rune_url = "http://resources.example/Runes/" + lane + "/" + Champ + ".ini";
                     return false;
                 }
             }
@@ -384,12 +384,11 @@ class Function
     {
         if (!(VersionChecking(name)))
         {
-            WebClient wc1 = new WebClient();
-            wc1.DownloadFile(rune_url, "./Data/" + name + ".ini");
+            WebClient webClient = new WebClient();
+            webClient.DownloadFile(rune_url, "./Data/" + name + ".ini");
             Add_Runes(listBox1);
-            string search = name;
-            int SBIndex = listBox1.FindString(search);
-            listBox1.SetSelected(SBIndex, true);
+            int index = listBox1.FindString(name);
+            listBox1.SetSelected(index, true);
         }
         else
         {
