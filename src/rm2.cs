@@ -398,17 +398,17 @@ class Function
 
     // 룬 가져오기 창
     public string rune_name = "";
-    public string a1 = "";
-    public string a2 = "";
-    public string a3 = "";
-    public string a4 = "";
-    public string a5 = "";
-    public string b1 = "";
-    public string b2 = "";
-    public string b3 = "";
-    public string c1 = "";
-    public string c2 = "";
-    public string c3 = "";
+    public string primaryStyleId = "";
+    public string slot1 = "";
+    public string slot2 = "";
+    public string slot3 = "";
+    public string slot4 = "";
+    public string subStyleId = "";
+    public string slot5 = "";
+    public string slot6 = "";
+    public string slot7 = "";
+    public string slot8 = "";
+    public string slot9 = "";
     public async Task Get_Last_Rune()
     {
         var json = await clientManager.UsingApiEventJObject("Get", "/lol-perks/v1/currentpage");
@@ -420,63 +420,51 @@ class Function
             {
                 if (i == 9)
                 {
-                    string Page_ID_Num = text[i].Split(':')[1].Replace(" ", "").Replace(",", "").Replace("\"", "");
-                    rune_name = Page_ID_Num;
+                    rune_name = text[i].Split(':')[1].Replace(" ", "").Replace(",", "").Replace("\"", "");
                 }
                 if (i == 11)
                 {
-                    string Page_ID_Num = text[i].Split(':')[1].Replace(" ", "").Replace(",", "");
-                    a1 = Page_ID_Num;
+                    primaryStyleId = text[i].Split(':')[1].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 13)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    a2 = Page_ID_Num;
+                    slot1 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 14)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    a3 = Page_ID_Num;
+                    slot2 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 15)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    a4 = Page_ID_Num;
+                    slot3 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 16)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    a5 = Page_ID_Num;
+                    slot4 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 17)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    b2 = Page_ID_Num;
+                    slot5 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 18)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    b3 = Page_ID_Num;
+                    slot6 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 19)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    c1 = Page_ID_Num;
+                    slot7 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 20)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    c2 = Page_ID_Num;
+                    slot8 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 21)
                 {
-                    string Page_ID_Num = text[i].Replace(" ", "").Replace(",", "");
-                    c3 = Page_ID_Num;
+                    slot9 = text[i].Replace(" ", "").Replace(",", "");
                 }
                 if (i == 23)
                 {
-                    string Page_ID_Num = text[i].Split(':')[1].Replace(" ", "").Replace(",", "");
-                    b1 = Page_ID_Num;
+                    subStyleId = text[i].Split(':')[1].Replace(" ", "").Replace(",", "");
                 }
             }
         }
@@ -488,7 +476,7 @@ class Function
         if (dlg.ShowDialog() == DialogResult.OK)
         {
             StreamWriter sw = new StreamWriter(dlg.FileName);
-            sw.Write(a1 + ":" + a2 + ":" + a3 + ":" + a4 + ":" + a5 + "," + b1 + ";" + b2 + ";" + b3 + "," + c1 + "-" + c2 + "-" + c3);
+            sw.Write(primaryStyleId + ":" + slot1 + ":" + slot2 + ":" + slot3 + ":" + slot4 + "," + subStyleId + ";" + slot5 + ";" + slot6 + "," + slot7 + "-" + slot8 + "-" + slot9);
             sw.Close();
         }
     }
